@@ -136,7 +136,7 @@ public partial class MainWindow : Window
 
     private void UninstallConfirmationButton_OnClick(object sender, RoutedEventArgs e)
     {
-        if (LauncherService.Status is not LauncherStatus.ReadyToPlay)
+        if (LauncherService.Status is not (LauncherStatus.ReadyToPlay or LauncherStatus.NeedsUpdate { MaybeInstalledVersion: not null }))
         {
             Log.Info($"Uninstall clicked, but the status was {LauncherService.Status}. Ignoring");
             return;
