@@ -6,7 +6,7 @@ public static class Log
 {
     private static readonly string FolderPath = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-        "pclauncher\\"
+        "pclauncher"
     );
         
     private static readonly string LogFilePath = Path.Combine(FolderPath, "launcher.log");

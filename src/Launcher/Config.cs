@@ -6,12 +6,14 @@ public static class Config
 {
     private const string EnvironmentContext = "prod";
     private const string ExecutableName = "Syvelio";
-    public const string BaseUrlWithTrailingSlash = "https://pclauncher.syvelio.dk/";
+    public static string BaseUrlWithTrailingSlash =>
+        Environment.GetEnvironmentVariable("PCLAUNCHER_BASE_URL") ?? "https://pclauncher.syvelio.dk/";
 
     public static readonly string LocalAppPath = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-        $"pclauncher\\{EnvironmentContext}\\"
+        "pclauncher",
+        EnvironmentContext
     );
 
-    public static string ExecutablePath => Path.Combine(LocalAppPath, $"build\\{ExecutableName}.exe");
+    public static string ExecutablePath => Path.Combine(LocalAppPath, "build", $"{ExecutableName}.exe");
 }

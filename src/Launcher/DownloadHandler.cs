@@ -6,7 +6,7 @@ namespace PCLauncher.Launcher;
 public static class DownloadHandler
 {
     public static string FileName(Version version) => $"{version}.zip";
-    public static string DownloadPath => Path.Combine(Config.LocalAppPath, "download\\");
+    public static string DownloadPath => Path.Combine(Config.LocalAppPath, "download");
 
     public static async Task DownloadClientApp(Version version, Action<double> onDownloadProgress)
     {

@@ -5,7 +5,7 @@ namespace PCLauncher.Launcher;
 
 public class InstallerHandler
 {
-    private static string ExtractPath => Path.Combine(Config.LocalAppPath, "build\\");
+    private static string ExtractPath => Path.Combine(Config.LocalAppPath, "build");
 
     public static async Task RunInstaller(Version localVersionAfterInstall, string downloadedFileName)
     {

@@ -7,8 +7,8 @@ namespace PCLauncher.Launcher
 {
     public static class VersionHandler
     {
-        private const string OnlineVersionUrl = "https://updates.example/version";
-        private static readonly string ExtractPath = Path.Combine(Config.LocalAppPath, @"build\");
+        private static string OnlineVersionUrl => $"{Config.BaseUrlWithTrailingSlash}version";
+        private static readonly string ExtractPath = Path.Combine(Config.LocalAppPath, "build");
         private static readonly string LocalVersionPath = Path.Combine(ExtractPath, "version.txt");
 
         public static async Task<Version> FetchVersion()
@@ -29,9 +29,15 @@ namespace PCLauncher.Launcher
 
         public static Version? GetLocalVersionFromFileOrNull()
         {
-            // Returns null only when the file is absent; a present but malformed file throws
-            // ArgumentException.
-            return File.Exists(LocalVersionPath) ? new Version(File.ReadAllText(LocalVersionPath)) : null;
+            // Returns null when the file is absent or does not hold a version.
+            try
+            {
+                return File.Exists(LocalVersionPath) ? new Version(File.ReadAllText(LocalVersionPath)) : null;
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
         }
 
         public static void SaveVersionToFile(Version latestVersion)
