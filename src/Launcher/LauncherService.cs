@@ -72,7 +72,7 @@ public static class LauncherService
             return;
         
         var processStartInfo = new ProcessStartInfo(Config.ExecutablePath);
-        var process = new Process { StartInfo = processStartInfo };
+        using var process = new Process { StartInfo = processStartInfo };
         process.Start();
     }
 }
