@@ -38,11 +38,11 @@ namespace PCLauncher.Launcher
             if (ReferenceEquals(this, other)) return 0;
             if (ReferenceEquals(null, other)) return 1;
 
-            var Compare = _major.CompareTo(other._major);
-            if (Compare != 0) return Compare;
+            var majorComparison = _major.CompareTo(other._major);
+            if (majorComparison != 0) return majorComparison;
 
-            var compareTo = _minor.CompareTo(other._minor);
-            return compareTo == 0 ? _patch.CompareTo(other._patch) : compareTo;
+            var minorComparison = _minor.CompareTo(other._minor);
+            return minorComparison == 0 ? _patch.CompareTo(other._patch) : minorComparison;
         }
 
         private bool Equals(Version other)
