@@ -22,9 +22,7 @@ namespace PCLauncher.Launcher
 
             // The response body is parsed as-is, so the server must return a plain dotted version
             // string.
-            string str = await response.Content.ReadAsStringAsync();
-
-            return new Version(str);
+            return new Version(await response.Content.ReadAsStringAsync());
         }
 
         public static Version? GetLocalVersionFromFileOrNull()
